@@ -491,10 +491,10 @@ namespace Access.PowerTools.Add_In.Engine
 
             RunTimeAssert.NotNull(objInfo, string.Format("Can't find object to backup {0} => {1}", objectType, objectName));
 
-            if (objectType != AccessDataBaseObjectTypeEnumeration.ObjectTypeTable)
+            if (objectType != AccessDataBaseObjectTypeEnumeration.Table)
             {
 
-                this._application.SaveAsText(objectType, objectName, backUpFileFullPath);
+                this._application.SaveAsText((AcObjectType)objectType, objectName, backUpFileFullPath);
             }
             else 
             {
@@ -555,9 +555,9 @@ namespace Access.PowerTools.Add_In.Engine
                     objInfo = new AccessDatabaseObjectInfo(objectType, objectName);
                 }
 
-                if (objectType != AccessDataBaseObjectTypeEnumeration.ObjectTypeTable)
+                if (objectType != AccessDataBaseObjectTypeEnumeration.Table)
                 {
-                    this._application.LoadFromText(objectType, objectName, backUpFileFullPath);
+                    this._application.LoadFromText((AcObjectType)objectType, objectName, backUpFileFullPath);
                 }
                 else
                 {
@@ -788,22 +788,22 @@ namespace Access.PowerTools.Add_In.Engine
 					
 					if (string.Compare(container.Name, "Forms", true) == 0)
 					{
-                        getContainerObjects(AccessDataBaseObjectTypeEnumeration.ObjectTypeForm, container, ref items);
+                        getContainerObjects(AccessDataBaseObjectTypeEnumeration.Form, container, ref items);
 					}
                     
 					if (string.Compare(container.Name, "Reports", true) == 0)
 					{
-						getContainerObjects(AccessDataBaseObjectTypeEnumeration.ObjectTypeReport, container, ref items);
+						getContainerObjects(AccessDataBaseObjectTypeEnumeration.Report, container, ref items);
 					}
 
 					if (string.Compare(container.Name, "Scripts", true) == 0)
 					{
-						getContainerObjects(AccessDataBaseObjectTypeEnumeration.ObjectTypeMicroflow, container, ref items);
+						getContainerObjects(AccessDataBaseObjectTypeEnumeration.Macro, container, ref items);
 					}
 
 					if (string.Compare(container.Name, "Modules", true) == 0)
 					{
-						getContainerObjects(AccessDataBaseObjectTypeEnumeration.ObjectTypeModule, container, ref items);
+						getContainerObjects(AccessDataBaseObjectTypeEnumeration.Module, container, ref items);
 					}
 
 
@@ -811,7 +811,7 @@ namespace Access.PowerTools.Add_In.Engine
 					{
 						List<AccessDatabaseObjectInfo> tmp = new List<AccessDatabaseObjectInfo>();
 
-						getContainerObjects(AccessDataBaseObjectTypeEnumeration.ObjectTypeTable, container, ref tmp);
+						getContainerObjects(AccessDataBaseObjectTypeEnumeration.Table, container, ref tmp);
 
 						foreach(AccessDatabaseObjectInfo info in tmp)
 						{
@@ -826,7 +826,7 @@ namespace Access.PowerTools.Add_In.Engine
 							}
 							else
 							{
-								items.Add(new AccessDatabaseObjectInfo(AccessDataBaseObjectTypeEnumeration.ObjectTypeDataView, info.Name));
+								items.Add(new AccessDatabaseObjectInfo(AccessDataBaseObjectTypeEnumeration.Query, info.Name));
 							}
 						}
 

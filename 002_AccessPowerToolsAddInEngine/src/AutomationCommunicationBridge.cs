@@ -6,11 +6,11 @@ using System.IO;
 using DAO;
 using Access.PowerTools.AbstractionLayer;
 
-using _Application = Microsoft.Office.Interop.Access._Application;
-using ApplicationClass = Microsoft.Office.Interop.Access.ApplicationClass;
-using AcQuitOption = Microsoft.Office.Interop.Access.AcQuitOption;
-using AcSysCmdAction = Microsoft.Office.Interop.Access.AcSysCmdAction;
-using AcObjectType = Microsoft.Office.Interop.Access.AcObjectType;
+using _Application = Access._Application;
+using ApplicationClass = Access.ApplicationClass;
+using AcQuitOption = Access.AcQuitOption;
+using AcSysCmdAction = Access.AcSysCmdAction;
+using AcObjectType = Access.AcObjectType;
 using Missing = System.Reflection.Missing;
 
 using System.Reflection;
@@ -75,7 +75,7 @@ namespace Access.PowerTools.Add_In.Engine
         }
 
 
-        private Microsoft.Office.Interop.Access.Application _application;
+        private Access.Application _application;
         private string _currentDatabaseFullPath;     // Currently open dtabase
         private AccessDatabase _database;
         private List<AccessDatabaseObjectInfo> _objects;
@@ -374,7 +374,7 @@ namespace Access.PowerTools.Add_In.Engine
             // Tables cannot be written with SaveAsText, so they go through ExportXML instead.
             // Every other type is cast straight to AcObjectType, which assumes the enumeration
             // values match Access's own numbers.
-            if (objectType != AccessDataBaseObjectTypeEnumeration.OBJECT_TAVLE)
+            if (objectType != AccessDataBaseObjectTypeEnumeration.Table)
             {
                 _application.SaveAsText((AcObjectType)objectType, objectName, backUpFileFullPath);
             }
@@ -412,7 +412,7 @@ namespace Access.PowerTools.Add_In.Engine
                 objectInfo = new AccessDatabaseObjectInfo(objectType, objectName);
             }
 
-            if (objectType != AccessDataBaseObjectTypeEnumeration.OBJECT_TAVLE)
+            if (objectType != AccessDataBaseObjectTypeEnumeration.Table)
             {
                 // LoadFromText replaces an existing object of the same name, so no delete is
                 // needed first for non-table types.
@@ -548,25 +548,25 @@ namespace Access.PowerTools.Add_In.Engine
 
                 if (string.Compare(container.Name, "Forms", true) == 0)
                 {
-                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.OBJECT_FORM, container, ref list);
+                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.Form, container, ref list);
                 }
                 if (string.Compare(container.Name, "Reports", true) == 0)
                 {
-                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.OBJECT_REPORT, container, ref list);
+                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.Report, container, ref list);
                 }
                 // Access keeps macros in the container named "Scripts".
                 if (string.Compare(container.Name, "Scripts", true) == 0)
                 {
-                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.OBJECT_MACRO, container, ref list);
+                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.Macro, container, ref list);
                 }
                 if (string.Compare(container.Name, "Modules", true) == 0)
                 {
-                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.OBJECT_MODULE, container, ref list);
+                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.Module, container, ref list);
                 }
                 if (string.Compare(container.Name, "Tables", true) == 0)
                 {
                     List<AccessDatabaseObjectInfo> tables = new List<AccessDatabaseObjectInfo>();
-                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.OBJECT_TAVLE, container, ref tables);
+                    getContainerObjects(AccessDataBaseObjectTypeEnumeration.Table, container, ref tables);
 
                     foreach (AccessDatabaseObjectInfo info in tables)
                     {
@@ -582,7 +582,7 @@ namespace Access.PowerTools.Add_In.Engine
                             }
                             else
                             {
-                                AccessDatabaseObjectInfo aboi = new AccessDatabaseObjectInfo(AccessDataBaseObjectTypeEnumeration.OBJECT_QUERY,
+                                AccessDatabaseObjectInfo aboi = new AccessDatabaseObjectInfo(AccessDataBaseObjectTypeEnumeration.Query,
                                     info.Name);
                                 list.Add(aboi);
                             }

@@ -1,7 +1,41 @@
-namespace Access.PowerTools.Utilities 
+using SelbeRia.ZALVOVAN.Utilities;
+
+namespace Access.PowerTools.Settings 
 {
   public class Globals
   {
+    /// <summary>
+    /// The bridge to the host application that the add-in stores when it is first used.
+    /// </summary>
+    public static object HostApplication { get; set; }
+    /// <summary>
+    /// Folder of the Northwind simulation seed files; ends with a path separator.
+    /// </summary>
+    public static string NorthdwindDatabaseSeedFilesFolder { get; set; }
+    /// <summary>
+    /// Folder that a simulated restore clears first.
+    /// </summary>
+    public static string RestoredFilesFolder { get; set; }
+    /// <summary>
+    /// True to run against the Northwind simulation instead of the host's database.
+    /// </summary>
+    public static bool SimulationModeOn { get; set; }
+    /// <summary>
+    /// Gives the settings their values.
+    /// </summary>
+    public static void Init()
+    {
+      SimulationModeOn = false;
+      NorthdwindDatabaseSeedFilesFolder = Context.MakeAbsoluteFolderName(@".\Northwind");
+      RestoredFilesFolder = Context.MakeAbsoluteFolderName(@".\Restored");
+    }
+    /// <summary>
+    /// Shows the application's title and version.
+    /// </summary>
+    public static void ShowAboutBox()
+    {
+      Utilities.Dialogs.ShowInfoMessage(APPLICATION_TITLE + System.Environment.NewLine + APPLICATION_VERSION);
+    }
     private static string _applicationVersion;
     /// <summary>
     /// Gets the caption used for program messages.

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using Access.PowerTools.Settings;
 namespace Access.PowerTools.Utilities
 {
 
