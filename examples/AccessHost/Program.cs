@@ -1,0 +1,69 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+
+using Access.PowerTools.Add_In;
+
+using AddinExpress.MSO;
+
+namespace AccessHost
+{
+    /// <summary>
+    /// Does Access's part on the stand-ins: starts Access with a database, loads the add-in, clicks
+    /// one of its command bar buttons and unloads it.
+    /// </summary>
+    public class Program
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            if (args.Length != 2)
+            {
+                Console.WriteLine("Usage: AccessHost <database file> <Backup|Restore|About>");
+                return 1;
+            }
+
+            Access.ApplicationClass access = new Access.ApplicationClass();
+            access.Visible = true;
+            if (File.Exists(args[0]))
+            {
+                access.OpenCurrentDatabase(args[0]);
+            }
+            else
+            {
+                Console.WriteLine("No file '{0}': Access runs with no database open.", args[0]);
+            }
+
+            AddinModule addin = new AddinModule();
+            addin.ConnectToHost(access);
+
+            ADXCommandBarButton button = null;
+            foreach (Component component in addin.GetContainer().Components)
+            {
+                ADXCommandBarButton commandBarButton = component as ADXCommandBarButton;
+                if (commandBarButton != null)
+                {
+                    Console.WriteLine("Button: {0}", commandBarButton.Caption);
+                    if (string.Compare(commandBarButton.Caption.Replace("&", ""), args[1], true) == 0)
+                    {
+                        button = commandBarButton;
+                    }
+                }
+            }
+
+            if (button != null)
+            {
+                Console.WriteLine("Clicking {0}...", button.Caption);
+                button.PerformClick();
+            }
+            else
+            {
+                Console.WriteLine("No button '{0}'.", args[1]);
+            }
+
+            addin.DisconnectFromHost();
+            access.Quit(Access.AcQuitOption.acQuitSaveNone);
+            return button != null ? 0 : 1;
+        }
+    }
+}
