@@ -172,7 +172,7 @@ namespace Access.PowerTools.Add_In.Engine
 				object [] args = { databaseFullPath, false, System.Reflection.Missing.Value };
 
 				_application.GetType().InvokeMember("OpenCurrentDatabase", BindingFlags.IgnoreCase
-					| BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn, null, _application, args);
+					| BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.Public | BindingFlags.Instance, null, _application, args);
 			
 				return true;
 			}
@@ -519,7 +519,7 @@ namespace Access.PowerTools.Add_In.Engine
                                 };
 
                 _application.GetType().InvokeMember("ExportXML", BindingFlags.IgnoreCase
-                    | BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn, null, _application, args);
+                    | BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.Public | BindingFlags.Instance, null, _application, args);
 
                 fileName = AccessDatabaseObjectInfo.GetBackUpFileNameForDelimitedTextExport(objectType, objectName);
                 Access.DoCmd doCmd = _application.DoCmd;
@@ -569,7 +569,7 @@ namespace Access.PowerTools.Add_In.Engine
 
                         object[] args = { Path.Combine(dirPath, fileName), AcImportXMLOption.acStructureAndData };
                         _application.GetType().InvokeMember("ImportXML", BindingFlags.IgnoreCase
-                            | BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn, null, _application, args);
+                            | BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.Public | BindingFlags.Instance, null, _application, args);
 
                     }
                     else 
@@ -582,7 +582,7 @@ namespace Access.PowerTools.Add_In.Engine
 
                         object[] args = { Path.Combine(dirPath, fileName), AcImportXMLOption.acAppendData };
                         _application.GetType().InvokeMember("ImportXML", BindingFlags.IgnoreCase
-                            | BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn, null, _application, args);
+                            | BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.Public | BindingFlags.Instance, null, _application, args);
                     }
 
                     bool hasData = objectHasData(dbs, objectName);

@@ -163,7 +163,7 @@ namespace Access.PowerTools.Add_In.Engine
                 // whatever its case, and the return value is dropped.
                 tobject.InvokeMember(
                     "OpenCurrentDatabase",
-                    BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase,
+                    BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance,
                     null, _application, args);
 
                 return true;
@@ -397,7 +397,7 @@ namespace Access.PowerTools.Add_In.Engine
                 Type tobject = _application.GetType();
                 tobject.InvokeMember(
                     "ExportXML",
-                    BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase,
+                    BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance,
                     null, _application, args);
             }
         }
@@ -437,7 +437,7 @@ namespace Access.PowerTools.Add_In.Engine
                     Type tobject = _application.GetType();
                     tobject.InvokeMember(
                         "ImportXML",
-                        BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase,
+                        BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance,
                         null, _application, args);
                 }
                 else
@@ -455,7 +455,7 @@ namespace Access.PowerTools.Add_In.Engine
                     Type tobject = _application.GetType();
                     tobject.InvokeMember(
                         "ImportXML",
-                        BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase,
+                        BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance,
                         null, _application, args);
                 }
             }

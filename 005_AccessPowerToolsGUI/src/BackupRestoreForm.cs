@@ -413,8 +413,8 @@ namespace Access.PowerTools.GUI
                         {
                             reportLocalProgress("Compacting current database...", 5, 6);
                             // The form is hidden while compacting; backupRestoreFinished shows it
-                            // again.
-                            this.Visible = false;
+                            // again. This runs on the worker thread, so the form is hidden on its own.
+                            this.Invoke((MethodInvoker)delegate { this.Visible = false; });
                             accessApplication.CompactCurrentDatabase();
                             // The 6/6 message appears only when compacting was chosen.
                             reportLocalProgress("Database restore operation finished OK.", 6, 6);

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
 
 using Access.PowerTools.Add_In;
 
@@ -54,7 +57,31 @@ namespace AccessHost
             if (button != null)
             {
                 Console.WriteLine("Clicking {0}...", button.Caption);
+                // Like Access, go on handling messages until each form that the add-in opened is
+                // closed: the Restore dialog hides itself while it compacts, which ends its
+                // ShowDialog before the dialog is closed.
+                HashSet<Form> forms = new HashSet<Form>();
+                int openForms = 0;
+                System.Windows.Forms.Timer watch = new System.Windows.Forms.Timer { Interval = 50 };
+                watch.Tick += (sender, e) =>
+                {
+                    foreach (Form form in Application.OpenForms)
+                    {
+                        if (forms.Add(form))
+                        {
+                            openForms++;
+                            form.FormClosed += (closedSender, closedEvent) => openForms--;
+                        }
+                    }
+                };
+                watch.Start();
                 button.PerformClick();
+                while (openForms > 0)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+                watch.Dispose();
             }
             else
             {

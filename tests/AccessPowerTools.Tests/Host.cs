@@ -8,7 +8,10 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
+using Access.PowerTools.AbstractionLayer;
 using Access.PowerTools.Add_In;
+using Access.PowerTools.Add_In.Engine;
+using Access.PowerTools.Settings;
 using AddinExpress.MSO;
 
 namespace AccessPowerTools.Tests
@@ -90,21 +93,71 @@ namespace AccessPowerTools.Tests
             Access.LoadFromText(type, name, file);
         }
 
+        /// <summary>
+        /// Joins the parts as the add-in does: the bridge on the host's application in Globals, and
+        /// an AccessApplication over it.
+        /// </summary>
+        public AccessApplication Connect()
+        {
+            AddInCommunicationBridge bridge = new AddInCommunicationBridge();
+            bridge.SetHostApplication(Access);
+            Globals.HostApplication = bridge;
+            return new AccessApplication();
+        }
+
+        public string ObjectText(Access.AcObjectType type, string name)
+        {
+            string file = Path.Combine(Folder, "saved.txt");
+            Access.SaveAsText(type, name, file);
+            return File.ReadAllText(file);
+        }
+
+        public int Rows(string table)
+        {
+            return (int)Access.CurrentDb().OpenRecordset("select count(*) from [" + table + "]", null, null, null).Fields[0].Value;
+        }
+
         public ADXCommandBarButton Button(string caption)
         {
             return Addin.GetContainer().Components.OfType<ADXCommandBarButton>()
                 .Single(b => b.Caption.Replace("&", "") == caption);
         }
 
+        private static Control _uiThread;
+
         /// <summary>
-        /// Clicks the command bar button on a UI thread of its own. Each dialog that opens goes to
-        /// onDialog on that thread (closed when there is none); each message box is recorded in
-        /// Messages and closed.
+        /// Mono's Windows Forms hands the events of every thread to the first thread that used
+        /// them, so all the tests share one UI thread, which runs a message loop.
+        /// </summary>
+        private static Control uiThread()
+        {
+            if (_uiThread == null)
+            {
+                ManualResetEvent ready = new ManualResetEvent(false);
+                Thread thread = new Thread(() =>
+                {
+                    _uiThread = new Control();
+                    _uiThread.CreateControl();
+                    ready.Set();
+                    Application.Run();
+                });
+                thread.IsBackground = true;
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                ready.WaitOne();
+            }
+            return _uiThread;
+        }
+
+        /// <summary>
+        /// Clicks the command bar button on the UI thread. Each dialog that opens goes to onDialog
+        /// there and is closed after it; each message box is recorded in Messages and closed.
         /// </summary>
         public void Click(string caption, Action<Form> onDialog = null)
         {
             Exception failure = null;
-            Thread thread = new Thread(() =>
+            ManualResetEvent done = new ManualResetEvent(false);
+            uiThread().BeginInvoke((MethodInvoker)(() =>
             {
                 HashSet<Form> handled = new HashSet<Form>();
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
@@ -151,10 +204,9 @@ namespace AccessPowerTools.Tests
                     failure = ex;
                 }
                 timer.Dispose();
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            if (!thread.Join(TimeSpan.FromMinutes(1)))
+                done.Set();
+            }));
+            if (!done.WaitOne(TimeSpan.FromMinutes(1)))
             {
                 throw new TimeoutException("The click did not end.");
             }
