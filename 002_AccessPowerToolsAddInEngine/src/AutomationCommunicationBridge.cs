@@ -345,7 +345,8 @@ namespace Access.PowerTools.Add_In.Engine
                 initDatabase();
             }
 
-            return _objects;
+            // A copy, as AccessDatabase sorts the list it gets while callers may be enumerating it.
+            return new List<AccessDatabaseObjectInfo>(_objects);
         }
 
         bool IHostComunicationBridge.ObjectExists(AccessDataBaseObjectTypeEnumeration objectType, string objectName)
@@ -385,8 +386,8 @@ namespace Access.PowerTools.Add_In.Engine
 
                 string schemaFileName = AccessDatabaseObjectInfo.GetBackUpFileNameForObjectSchema(objectType, objectName);
 
-                // ExportXML arguments: the data goes to backUpFileFullPath and the schema to a
-                // separate file beside it. With UTF-8, acEmbedSchema and
+                // ExportXML arguments: the data goes to backUpFileFullPath, and acEmbedSchema puts
+                // the schema into it, so the schema target is not written. With UTF-8, acEmbedSchema and
                 // acExportAllTableAndFieldProperties together give 1 | 32 = 33. The trailing
                 // optional arguments are passed as Missing.
                 object[] args = new object[10] { AcExportXMLObjectType.acExportTable, objectName, backUpFileFullPath, 
@@ -420,18 +421,15 @@ namespace Access.PowerTools.Add_In.Engine
             }
             else
             {
-                string folderName = Path.GetDirectoryName(backUpFileFullPath);
-                string schemaFileName = AccessDatabaseObjectInfo.GetBackUpFileNameForObjectSchema(objectType, objectName);
-
-                // A missing table is created from the schema file with its data. For an existing
+                // A missing table is created from the data file, which holds its embedded schema. For an existing
                 // table, its rows are deleted and then appended from the file, which keeps its
                 // structure and relations.
                 if (tableExists(dao_dbLocalDataBase, objectName) == false)
                 {
-                    // The import reads the schema file name, and this assumes the export wrote
-                    // both the schema and the data into the same folder.
+                    // SaveAsText exports with acEmbedSchema, so the data file holds the table's
+                    // structure too and no separate schema file is written.
                     object[] args = new object[2] {
-                        Path.Combine(folderName, schemaFileName), 
+                        backUpFileFullPath, 
                         AcImportXMLOption.acStructureAndData};
 
                     Type tobject = _application.GetType();
@@ -449,7 +447,7 @@ namespace Access.PowerTools.Add_In.Engine
                     dao_dbLocalDataBase.Execute(strSql, recordsAffected);
 
                     object[] args = new object[2] { 
-                        Path.Combine(folderName, schemaFileName), 
+                        backUpFileFullPath, 
                         AcImportXMLOption.acAppendData };
 
                     Type tobject = _application.GetType();

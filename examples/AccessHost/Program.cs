@@ -5,7 +5,12 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 
+using Access.PowerTools.AbstractionLayer;
 using Access.PowerTools.Add_In;
+using Access.PowerTools.Add_In.Engine;
+using Access.PowerTools.Database.BackUp.Plug_In;
+using Access.PowerTools.Database.Restore.Plug_In;
+using Access.PowerTools.Settings;
 
 using AddinExpress.MSO;
 
@@ -20,9 +25,14 @@ namespace AccessHost
         [STAThread]
         public static int Main(string[] args)
         {
+            if (args.Length == 3 && args[0] == "automation")
+            {
+                return automation(args[1], args[2]);
+            }
             if (args.Length != 2)
             {
                 Console.WriteLine("Usage: AccessHost <database file> <Backup|Restore|About>");
+                Console.WriteLine("       AccessHost automation <database file> <archive folder>");
                 return 1;
             }
 
@@ -91,6 +101,50 @@ namespace AccessHost
             addin.DisconnectFromHost();
             access.Quit(Access.AcQuitOption.acQuitSaveNone);
             return button != null ? 0 : 1;
+        }
+
+        /// <summary>
+        /// Drives Access from outside through AutomationCommunicationBridge: starts it, opens the
+        /// database, lists, backs up, restores and compacts it, and quits.
+        /// </summary>
+        private static int automation(string databasePath, string archiveFolder)
+        {
+            Globals.Init();
+            AutomationCommunicationBridge bridge = new AutomationCommunicationBridge();
+            Globals.HostApplication = bridge;
+            AccessApplication access = new AccessApplication();
+
+            access.StartHostApplication();
+            if (!access.OpenCurrentDatabase(databasePath))
+            {
+                Console.WriteLine("Can't open '{0}'.", databasePath);
+                access.QuitHostApplication();
+                return 1;
+            }
+            Console.WriteLine("{0} {1}", access.Name, access.Version);
+            foreach (AccessDatabaseObjectInfo info in bridge.GetObjectsInfo(databasePath))
+            {
+                Console.WriteLine("GetObjectsInfo: {0}", info.ObjectTypeAndName);
+            }
+            foreach (AccessDatabaseObjectInfo info in access.CurrentDatabase.AllObjects)
+            {
+                Console.WriteLine("AllObjects: {0}", info.ObjectTypeAndName);
+            }
+
+            Directory.CreateDirectory(archiveFolder);
+            BackUpAgent backup = new BackUpAgent(access);
+            backup.ReportProgressStatus += (sender, e) => Console.WriteLine(e.Message);
+            backup.BackUpDatabase(archiveFolder);
+            Console.WriteLine("Backup: {0}", backup.Failed ? "failed: " + backup.ErrorMessage : "finished OK.");
+
+            RestoreAgent restore = new RestoreAgent(access);
+            restore.ReportProgressStatus += (sender, e) => Console.WriteLine(e.Message);
+            restore.RestoreDatabase(archiveFolder);
+            Console.WriteLine("Restore: {0}", restore.Failed ? "failed: " + restore.ErrorMessage : "finished OK.");
+
+            Console.WriteLine("Compact: {0}", access.CompactCurrentDatabase() ? "finished OK." : "failed.");
+            access.QuitHostApplication();
+            return backup.Failed || restore.Failed ? 1 : 0;
         }
     }
 }

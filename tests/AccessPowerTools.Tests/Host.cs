@@ -81,14 +81,14 @@ namespace AccessPowerTools.Tests
             {
                 table.Rows.Add(i + 1, names[i]);
             }
-            string file = Path.Combine(Folder, "table.xml");
+            string file = Path.Combine(TestFolder.Create(), "table.xml");
             table.WriteXml(file, XmlWriteMode.WriteSchema);
             Access.ImportXML(file, 1);
         }
 
         public void AddObject(Access.AcObjectType type, string name, string text)
         {
-            string file = Path.Combine(Folder, "object.txt");
+            string file = Path.Combine(TestFolder.Create(), "object.txt");
             File.WriteAllText(file, text);
             Access.LoadFromText(type, name, file);
         }
@@ -107,7 +107,7 @@ namespace AccessPowerTools.Tests
 
         public string ObjectText(Access.AcObjectType type, string name)
         {
-            string file = Path.Combine(Folder, "saved.txt");
+            string file = Path.Combine(TestFolder.Create(), "saved.txt");
             Access.SaveAsText(type, name, file);
             return File.ReadAllText(file);
         }
