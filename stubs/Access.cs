@@ -15,7 +15,6 @@ namespace Access
 {
     public enum AcObjectType
     {
-        acDefault = -1,
         acTable = 0,
         acQuery = 1,
         acForm = 2,
@@ -26,8 +25,6 @@ namespace Access
 
     public enum AcQuitOption
     {
-        acQuitPrompt = 0,
-        acQuitSaveAll = 1,
         acQuitSaveNone = 2
     }
 

@@ -14,24 +14,12 @@ namespace DAO
 {
     public enum RecordsetTypeEnum
     {
-        dbOpenTable = 1,
-        dbOpenDynaset = 2,
-        dbOpenSnapshot = 4,
-        dbOpenForwardOnly = 8,
-        dbOpenDynamic = 16
+        dbOpenSnapshot = 4
     }
 
     public enum RecordsetOptionEnum
     {
-        dbDenyWrite = 1,
-        dbDenyRead = 2,
-        dbReadOnly = 4,
-        dbAppendOnly = 8,
-        dbInconsistent = 16,
-        dbConsistent = 32,
-        dbSQLPassThrough = 64,
-        dbForwardOnly = 256,
-        dbSeeChanges = 512
+        dbForwardOnly = 8
     }
 
     /// <summary>

@@ -386,8 +386,8 @@ namespace Access.PowerTools.Add_In.Engine
 
                 string schemaFileName = AccessDatabaseObjectInfo.GetBackUpFileNameForObjectSchema(objectType, objectName);
 
-                // ExportXML arguments: the data goes to backUpFileFullPath, and acEmbedSchema puts
-                // the schema into it, so the schema target is not written. With UTF-8, acEmbedSchema and
+                // ExportXML arguments: the data goes to backUpFileFullPath; acEmbedSchema puts the
+                // schema into it too, so no schema file is written. With UTF-8, acEmbedSchema and
                 // acExportAllTableAndFieldProperties together give 1 | 32 = 33. The trailing
                 // optional arguments are passed as Missing.
                 object[] args = new object[10] { AcExportXMLObjectType.acExportTable, objectName, backUpFileFullPath, 
@@ -421,9 +421,9 @@ namespace Access.PowerTools.Add_In.Engine
             }
             else
             {
-                // A missing table is created from the data file, which holds its embedded schema. For an existing
-                // table, its rows are deleted and then appended from the file, which keeps its
-                // structure and relations.
+                // A missing table is created from the data file, which holds its embedded schema.
+                // For an existing table, its rows are deleted and then appended from the file,
+                // which keeps its structure and relations.
                 if (tableExists(dao_dbLocalDataBase, objectName) == false)
                 {
                     // SaveAsText exports with acEmbedSchema, so the data file holds the table's

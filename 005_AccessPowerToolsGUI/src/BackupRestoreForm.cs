@@ -413,7 +413,7 @@ namespace Access.PowerTools.GUI
                         {
                             reportLocalProgress("Compacting current database...", 5, 6);
                             // The form is hidden while compacting; backupRestoreFinished shows it
-                            // again. This runs on the worker thread, so the form is hidden on its own.
+                            // again. This runs on the worker thread, so the form is hidden on the UI thread.
                             this.Invoke((MethodInvoker)delegate { this.Visible = false; });
                             accessApplication.CompactCurrentDatabase();
                             // The 6/6 message appears only when compacting was chosen.
