@@ -161,8 +161,8 @@ namespace Access
         }
 
         /// <summary>
-        /// Structure and data (1, the default) makes the file's tables with the rows it holds,
-        /// structure only (0) without them; append data (2) adds its rows to the existing tables.
+        /// Structure and data (1, the default) makes the file's tables with the rows it holds;
+        /// append data (2) adds its rows to the existing tables.
         /// </summary>
         public void ImportXML(string dataSource, object importOptions = null)
         {
@@ -182,10 +182,6 @@ namespace Access
                 else
                 {
                     imported.Tables.Remove(table);
-                    if (option == 0)
-                    {
-                        table.Clear();
-                    }
                     database.Data.Tables.Add(table);
                 }
             }
