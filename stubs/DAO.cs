@@ -212,7 +212,7 @@ namespace DAO
 
         public Container this[object item]
         {
-            get { return new Container(_file, _names[(int)item]); }
+            get { return new Container(_file, _names[(int)item], (int)item + 1); }
         }
     }
 
@@ -224,10 +224,16 @@ namespace DAO
     {
         private DatabaseFile _file;
 
-        internal Container(DatabaseFile file, string name)
+        /// <summary>
+        /// The Access object type that the container lists: 1 (queries, beside the tables) to 5.
+        /// </summary>
+        private int _objectType;
+
+        internal Container(DatabaseFile file, string name, int objectType)
         {
             _file = file;
             Name = name;
+            _objectType = objectType;
         }
 
         public string Name { get; private set; }
@@ -237,28 +243,14 @@ namespace DAO
             get
             {
                 List<string> names = new List<string>();
-                switch (Name)
+                if (_objectType == 1)
                 {
-                    case "Tables":
-                        foreach (DataTable table in _file.Data.Tables)
-                        {
-                            names.Add(table.TableName);
-                        }
-                        names.AddRange(_file.ObjectNames(1));
-                        break;
-                    case "Forms":
-                        names.AddRange(_file.ObjectNames(2));
-                        break;
-                    case "Reports":
-                        names.AddRange(_file.ObjectNames(3));
-                        break;
-                    case "Scripts":
-                        names.AddRange(_file.ObjectNames(4));
-                        break;
-                    case "Modules":
-                        names.AddRange(_file.ObjectNames(5));
-                        break;
+                    foreach (DataTable table in _file.Data.Tables)
+                    {
+                        names.Add(table.TableName);
+                    }
                 }
+                names.AddRange(_file.ObjectNames(_objectType));
                 return new Documents(names);
             }
         }

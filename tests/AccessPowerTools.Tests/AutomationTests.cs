@@ -3,7 +3,6 @@ using System.Linq;
 
 using Access.PowerTools.AbstractionLayer;
 using Access.PowerTools.Add_In.Engine;
-using Access.PowerTools.Database.BackUp.Plug_In;
 using Access.PowerTools.Database.Restore.Plug_In;
 using Access.PowerTools.Settings;
 using SelbeRia.ZALVOVAN.Utilities;
@@ -28,16 +27,6 @@ namespace AccessPowerTools.Tests
             Assert.True(access.StartHostApplication());
             Assert.True(access.OpenCurrentDatabase(databasePath));
             return access;
-        }
-
-        private static string backUp(AccessApplication access, string folder)
-        {
-            string archive = Path.Combine(folder, "archive");
-            Directory.CreateDirectory(archive);
-            BackUpAgent backup = new BackUpAgent(access);
-            backup.BackUpDatabase(archive);
-            Assert.False(backup.Failed, backup.ErrorMessage);
-            return archive;
         }
 
         [Fact]
@@ -83,7 +72,7 @@ namespace AccessPowerTools.Tests
         {
             Host host = new Host().WithObjects();
 
-            string archive = backUp(start(host.DatabasePath), host.Folder);
+            string archive = Host.BackUp(start(host.DatabasePath), host.Folder);
 
             Assert.Equal(13, Directory.GetFiles(archive).Length);
             Assert.Contains("<xs:schema", File.ReadAllText(Path.Combine(archive, "TABLE_Sales_x002E_2024.xml")));
@@ -94,7 +83,7 @@ namespace AccessPowerTools.Tests
         public void RestoreBringsTheRowsIntoMissingAndExistingTables()
         {
             Host source = new Host().WithObjects();
-            string archive = backUp(start(source.DatabasePath), source.Folder);
+            string archive = Host.BackUp(start(source.DatabasePath), source.Folder);
 
             Host missing = new Host();
             RestoreAgent restore = new RestoreAgent(start(missing.DatabasePath));

@@ -14,16 +14,6 @@ namespace AccessPowerTools.Tests
 {
     public class BackupRestoreTests
     {
-        private static string backUp(Host host)
-        {
-            string folder = Path.Combine(host.Folder, "archive");
-            Directory.CreateDirectory(folder);
-            BackUpAgent agent = new BackUpAgent(host.Connect());
-            agent.BackUpDatabase(folder);
-            Assert.False(agent.Failed, agent.ErrorMessage);
-            return folder;
-        }
-
         private static void selectAllAndRun(Form form, Host host)
         {
             ListBox list = Host.Control<ListBox>(form, "lstObjects");
@@ -66,7 +56,7 @@ namespace AccessPowerTools.Tests
         public void RestoreDialogRestoresAndCompacts()
         {
             Host source = new Host().WithObjects();
-            string archive = backUp(source);
+            string archive = Host.BackUp(source.Connect(), source.Folder);
             Host host = new Host();
             Directory.Move(archive, host.BackUpFolder);
 
@@ -88,13 +78,13 @@ namespace AccessPowerTools.Tests
         public void RoundTripGivesTheSameArchive()
         {
             Host source = new Host().WithObjects();
-            string first = backUp(source);
+            string first = Host.BackUp(source.Connect(), source.Folder);
             Host host = new Host();
             RestoreAgent restore = new RestoreAgent(host.Connect());
             restore.RestoreDatabase(first);
             Assert.False(restore.Failed, restore.ErrorMessage);
 
-            string second = backUp(host);
+            string second = Host.BackUp(host.Connect(), host.Folder);
 
             string[] files = Directory.GetFiles(first).Select(Path.GetFileName).ToArray();
             Assert.Equal(files.OrderBy(f => f), Directory.GetFiles(second).Select(Path.GetFileName).OrderBy(f => f));
@@ -109,7 +99,7 @@ namespace AccessPowerTools.Tests
         {
             Host source = new Host();
             source.AddTable("Customers", null, "Alfreds", "Bon app'", "Island");
-            string archive = backUp(source);
+            string archive = Host.BackUp(source.Connect(), source.Folder);
             List<AccessDatabaseObjectInfo> customers = new List<AccessDatabaseObjectInfo>
             {
                 new AccessDatabaseObjectInfo(AccessDataBaseObjectTypeEnumeration.Table, "Customers")
@@ -123,7 +113,7 @@ namespace AccessPowerTools.Tests
 
             Assert.Equal(3, missing.Rows("Customers"));
             Assert.Equal(3, existing.Rows("Customers"));
-            Assert.Equal(File.ReadAllText(Path.Combine(archive, "TABLE_Customers.xml")), File.ReadAllText(Path.Combine(backUp(existing), "TABLE_Customers.xml")));
+            Assert.Equal(File.ReadAllText(Path.Combine(archive, "TABLE_Customers.xml")), File.ReadAllText(Path.Combine(Host.BackUp(existing.Connect(), existing.Folder), "TABLE_Customers.xml")));
         }
 
         [Fact]
@@ -131,7 +121,7 @@ namespace AccessPowerTools.Tests
         {
             Host source = new Host();
             source.AddTable("Customers", null, "Alfreds");
-            string archive = backUp(source);
+            string archive = Host.BackUp(source.Connect(), source.Folder);
             File.Delete(Path.Combine(archive, "TABLE_Customers_TextData.txt"));
             Host host = new Host();
 
@@ -146,7 +136,7 @@ namespace AccessPowerTools.Tests
         public void ItemSuffixIsWrittenIntoTheRestoredFormOnly()
         {
             Host source = new Host().WithObjects();
-            string archive = backUp(source);
+            string archive = Host.BackUp(source.Connect(), source.Folder);
             string archived = File.ReadAllText(Path.Combine(archive, "FORM_Main.txt"));
             Host host = new Host();
 
@@ -183,7 +173,7 @@ namespace AccessPowerTools.Tests
         public void FailuresAreReportedThroughFailedAndErrorMessage()
         {
             Host host = new Host().WithObjects();
-            string archive = backUp(host);
+            string archive = Host.BackUp(host.Connect(), host.Folder);
 
             BackUpAgent backup = new BackUpAgent(host.Connect());
             backup.BackUpDatabase(archive, new List<AccessDatabaseObjectInfo> { new AccessDatabaseObjectInfo(AccessDataBaseObjectTypeEnumeration.Form, "Gone") });

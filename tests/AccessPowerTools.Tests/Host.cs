@@ -11,8 +11,10 @@ using System.Windows.Forms;
 using Access.PowerTools.AbstractionLayer;
 using Access.PowerTools.Add_In;
 using Access.PowerTools.Add_In.Engine;
+using Access.PowerTools.Database.BackUp.Plug_In;
 using Access.PowerTools.Settings;
 using AddinExpress.MSO;
+using Xunit;
 
 namespace AccessPowerTools.Tests
 {
@@ -103,6 +105,19 @@ namespace AccessPowerTools.Tests
             bridge.SetHostApplication(Access);
             Globals.HostApplication = bridge;
             return new AccessApplication();
+        }
+
+        /// <summary>
+        /// Backs up every object of the database into the folder "archive" of folder.
+        /// </summary>
+        public static string BackUp(AccessApplication access, string folder)
+        {
+            string archive = Path.Combine(folder, "archive");
+            Directory.CreateDirectory(archive);
+            BackUpAgent backup = new BackUpAgent(access);
+            backup.BackUpDatabase(archive);
+            Assert.False(backup.Failed, backup.ErrorMessage);
+            return archive;
         }
 
         public string ObjectText(Access.AcObjectType type, string name)
