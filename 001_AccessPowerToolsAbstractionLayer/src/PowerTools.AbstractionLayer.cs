@@ -517,7 +517,7 @@ namespace Access.PowerTools.AbstractionLayer
         {
             get
             {
-                string fileFullPath = Globals.NorthdwindDatabaseSeedFilesFolder + this.BackUpFileName;
+                string fileFullPath = Globals.NorthdwindDatabaseSeedFilesFolder + GetBackUpFileNameForObjectSchema(this.Type, this.Name);
 
                 return fileFullPath;
             }

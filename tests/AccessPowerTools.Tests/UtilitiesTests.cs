@@ -19,6 +19,7 @@ namespace AccessPowerTools.Tests
             Assert.Equal("TABLE_Order DetailsSchema.xml", AccessDatabaseObjectInfo.GetBackUpFileNameForObjectSchema(AccessDataBaseObjectTypeEnumeration.Table, "Order Details"));
             Assert.Equal("TABLE_Order Details_TextData.txt", AccessDatabaseObjectInfo.GetBackUpFileNameForDelimitedTextExport(AccessDataBaseObjectTypeEnumeration.Table, "Order Details"));
             Assert.Equal("MACRO_a_x002E_b.txt", new AccessDatabaseObjectInfo(AccessDataBaseObjectTypeEnumeration.Macro, "a.b").BackUpFileName);
+            Assert.EndsWith("TABLE_Order DetailsSchema.xml", new AccessDatabaseObjectInfo(AccessDataBaseObjectTypeEnumeration.Table, "Order Details").SimulationSeedObjectSchemaFileFullPath);
 
             Assert.Equal(AccessDataBaseObjectTypeEnumeration.Form, AccessDatabaseObjectInfo.GetObjectTypeByFileName(Path.Combine("x", "form_Orders.TXT")));
             Assert.Equal(AccessDataBaseObjectTypeEnumeration.Query, AccessDatabaseObjectInfo.GetObjectTypeByFileName("QUERY_q.txt"));
@@ -49,6 +50,16 @@ namespace AccessPowerTools.Tests
 
             Assert.Equal("Orders _x0026_ Items _x0028_2024_x0029__x002E_v2-final_A", Strings.EncodeObjectName(name));
             Assert.Equal(name, Strings.DecodeObjectName(Strings.EncodeObjectName(name)));
+            foreach (string underscored in new[] { "tax_xmas", "Box_x", "a_x002E_b" })
+            {
+                Assert.Equal(underscored, Strings.DecodeObjectName(Strings.EncodeObjectName(underscored)));
+            }
+        }
+
+        [Fact]
+        public void ParentRelativeFolderNameKeepsItsName()
+        {
+            Assert.EndsWith(@"\Data\", Context.MakeAbsoluteFolderName(@"..\Data"));
         }
 
         [Fact]

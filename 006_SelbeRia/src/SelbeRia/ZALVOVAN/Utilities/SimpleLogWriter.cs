@@ -50,19 +50,23 @@ namespace SelbeRia.ZALVOVAN.Utilities
         if (File.Exists(logFullPath))
         {
           long fileLengthInBytes = new FileInfo(logFullPath).Length;//will be in bytes
-          // The limit is 1024 * 1024 = 1,048,576 bytes. The size is read outside the lock.
+          // The limit is 1024 * 1024 = 1,048,576 bytes. The size is read outside the lock, and read
+          // again inside it, as another writer may have rolled the log over meanwhile.
           if (fileLengthInBytes > 1024 * 1024)// more than 1 MB
           {
             lock (_locker)
             {
-              //backup the file
-              string bak = logFullPath + ".bak";
-              // With overwrite set there is only ever one ".bak", and each rollover replaces the
-              // previous backup.
-              File.Copy(logFullPath, bak, true);
-              // The log is truncated rather than deleted, so the next append writes to an empty
-              // file at the same path.
-              File.WriteAllText(logFullPath, "");
+              if (new FileInfo(logFullPath).Length > 1024 * 1024)
+              {
+                //backup the file
+                string bak = logFullPath + ".bak";
+                // With overwrite set there is only ever one ".bak", and each rollover replaces the
+                // previous backup.
+                File.Copy(logFullPath, bak, true);
+                // The log is truncated rather than deleted, so the next append writes to an empty
+                // file at the same path.
+                File.WriteAllText(logFullPath, "");
+              }
             }
           }
         }
@@ -123,10 +127,13 @@ namespace SelbeRia.ZALVOVAN.Utilities
           {
             lock (_webLogLocker)
             {
-              //backup the file
-              string bak = logFullPath + ".bak";
-              File.Copy(logFullPath, bak, true);
-              File.WriteAllText(logFullPath, "");
+              if (new FileInfo(logFullPath).Length > 1024 * 1024)
+              {
+                //backup the file
+                string bak = logFullPath + ".bak";
+                File.Copy(logFullPath, bak, true);
+                File.WriteAllText(logFullPath, "");
+              }
             }
           }
         }

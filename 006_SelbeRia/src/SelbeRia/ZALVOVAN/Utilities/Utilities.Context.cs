@@ -99,7 +99,7 @@ namespace SelbeRia.ZALVOVAN.Utilities
 				else
 				{
 					DirectoryInfo exeDir = new DirectoryInfo(ExecutingAssemblyFolderName);
-					possiblyRelativeFolderName = FixFolderName(FixFolderName(exeDir.Parent.FullName) + possiblyRelativeFolderName.Substring(4));
+					possiblyRelativeFolderName = FixFolderName(FixFolderName(exeDir.Parent.FullName) + possiblyRelativeFolderName.Substring(3));
 				}
 			}
 			else if ((possiblyRelativeFolderName.StartsWith(".")))
