@@ -246,6 +246,9 @@ namespace Access.PowerTools.Add_In.Engine
         public bool CompactCurrentDatabase()
 		{
 			DAO.DBEngineClass dbEngine = null;
+			// The nested close and open calls save and restore the culture themselves, so the
+			// caller's culture is kept here and put back at the end.
+			CultureInfo callerCultureInfo = Thread.CurrentThread.CurrentCulture;
 			try
 			{
 				trace("Starting current db compaction...");
@@ -288,6 +291,8 @@ namespace Access.PowerTools.Add_In.Engine
 				object src = ";LANGID=0x0409;CP=1252;COUNTRY=0";
 				object fl = Type.Missing;
 
+				// A temporary file left by an earlier compaction that failed is removed first.
+				File.Delete(tempDbFullPath);
 				// The compacted copy is written beside the original as ~tempDb.mdb. The engine is
 				// released right after compacting so that no DAO reference is left holding the
 				// files during the moves.
@@ -336,6 +341,7 @@ namespace Access.PowerTools.Add_In.Engine
 				}
 				dbEngine = null;
 				
+				_savedCultureInfo = callerCultureInfo;
 				restoreThreadCultureInfo();
 			}
         }
@@ -410,7 +416,10 @@ namespace Access.PowerTools.Add_In.Engine
             }
             finally 
             {
-                Marshal.ReleaseComObject(dbs);
+                if (dbs != null)
+                {
+                    Marshal.ReleaseComObject(dbs);
+                }
                 dbs = null;
 
                 _database = new AccessDatabase(this as IHostComunicationBridge);
@@ -420,8 +429,8 @@ namespace Access.PowerTools.Add_In.Engine
         }
 
         /// <summary>
-        /// Rebuilds _objects from the DAO containers. If that fails, _objects keeps its previous
-        /// value. The cached wrapper is always replaced.
+        /// Rebuilds _objects from the DAO containers. If that fails, _objects is cleared, so no
+        /// stale list is returned. The cached wrapper is always replaced.
         /// </summary>
         private void refreshObjectsList()
         {
@@ -439,10 +448,14 @@ namespace Access.PowerTools.Add_In.Engine
             }
             catch
             {
+                _objects = null;
             }
             finally
             {
-                Marshal.ReleaseComObject(dbs);
+                if (dbs != null)
+                {
+                    Marshal.ReleaseComObject(dbs);
+                }
                 dbs = null;
 
                 _database = new AccessDatabase(this as IHostComunicationBridge);  

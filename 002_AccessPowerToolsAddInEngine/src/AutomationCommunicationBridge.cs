@@ -225,8 +225,10 @@ namespace Access.PowerTools.Add_In.Engine
                 string folderPath = Path.GetDirectoryName(_currentDatabaseFullPath);
                 string fileName = Path.GetFileName(_currentDatabaseFullPath);
                 // The compacted copy always goes to the fixed name "~tempDb.mdb" in the same
-                // folder. If a file of that name is already there, compaction fails.
+                // folder. A file of that name left by an earlier compaction that failed is removed
+                // first.
                 string compactedFileFullPath = Path.Combine(folderPath, "~tempDb.mdb");
+                File.Delete(compactedFileFullPath);
 
                 Console.WriteLine("Compacting...");
                 // The same connect string is passed as both the locale and the options, so the
@@ -326,15 +328,14 @@ namespace Access.PowerTools.Add_In.Engine
                 }
 
                 _objects = getAllObjectsInfo(dbs);
+                // The wrapper is created only when the listing succeeded, so CurrentDatabase is
+                // null while no database is available and the next access tries again.
+                _database = new AccessDatabase(this as IHostComunicationBridge);
             }
             catch { }
             finally
             {
                 dbs = null;
-
-                // The wrapper is always created, even when the listing failed, so CurrentDatabase
-                // never returns null after this call.
-                _database = new AccessDatabase(this as IHostComunicationBridge);
             }
         }
 

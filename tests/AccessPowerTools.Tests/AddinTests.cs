@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 
+using Access.PowerTools.AbstractionLayer;
 using Access.PowerTools.Add_In;
 using Access.PowerTools.Add_In.Engine;
 using Access.PowerTools.Settings;
@@ -35,6 +36,7 @@ namespace AccessPowerTools.Tests
             host.Click("Backup", form => Assert.Fail("no dialog expected"));
 
             Assert.Equal(new[] { "There is no current DB opened." }, host.Messages);
+            Assert.Null(((IHostComunicationBridge)Globals.HostApplication).GetObjectsList());
         }
 
         [Fact]
