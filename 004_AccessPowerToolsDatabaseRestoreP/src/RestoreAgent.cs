@@ -126,7 +126,18 @@ namespace Access.PowerTools.Database.Restore.Plug_In
                     {
                         fileToLoad = fileFullPath;
                     }
-                    LoadFromText(o.Type, o.Name, fileToLoad);
+                    try
+                    {
+                        LoadFromText(o.Type, o.Name, fileToLoad);
+                    }
+                    finally
+                    {
+                        // The patched temp copy is not needed once it is loaded.
+                        if (fileToLoad != fileFullPath)
+                        {
+                            File.Delete(fileToLoad);
+                        }
+                    }
                 }
             }
             catch (Exception e)

@@ -259,7 +259,9 @@ namespace Access.PowerTools.GUI
                 
                 txtLog.Text = "";
 
-                // Refresh paints the Cancel button right away, before the worker starts.
+                // Refresh paints the Cancel button right away, before the worker starts. Run stays
+                // disabled until the worker has finished.
+                cmdRun.Enabled = false;
                 cmdCancel.Visible = true;
                 cmdCancel.Refresh();
 
@@ -272,6 +274,7 @@ namespace Access.PowerTools.GUI
 
             catch (ApplicationException ex)
             {
+                cmdRun.Enabled = true;
                 cmdCancel.Visible = false;
                 this.Cursor = Cursors.Default;
 
@@ -279,6 +282,7 @@ namespace Access.PowerTools.GUI
             }
             catch (Exception ex)
             {
+                cmdRun.Enabled = true;
                 cmdCancel.Visible = false;
                 this.Cursor = Cursors.Default;
                 Utilities.Dialogs.ShowErrorMessage(ex.Message);
@@ -292,6 +296,7 @@ namespace Access.PowerTools.GUI
             toolStripProgressBar1.Value = 0;
             finished(_currentOperationName, _operationCancelled, _operationFailed);
 
+            cmdRun.Enabled = true;
             cmdCancel.Visible = false;
 
             this.Cursor = Cursors.Default;
@@ -349,7 +354,13 @@ namespace Access.PowerTools.GUI
         private void AsyncWorkerFinishedExt(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             // RunWorkerCompleted is raised on the UI thread that started the worker, so controls
-            // can be touched directly here.
+            // can be touched directly here. An exception thrown by backupRestore fails the
+            // operation.
+            if (e.Error != null)
+            {
+                _operationFailed = true;
+                _errorMessage = e.Error.Message;
+            }
             backupRestoreFinished();
         }
 
@@ -464,11 +475,12 @@ namespace Access.PowerTools.GUI
 
         /// <summary>
         /// Agent events and reportLocalProgress can arrive on the worker thread; Invoke runs the
-        /// update on the UI thread and blocks the caller until it is done.
+        /// update on the UI thread and blocks the caller until it is done. While the form is hidden
+        /// for compacting it has no handle to invoke on, and the update is made directly.
         /// </summary>
         private void ReportProgressStatus(object sender, Utilities.RunProgressEventArgs e)
         {
-            if (txtLog.InvokeRequired)
+            if (txtLog.InvokeRequired && txtLog.IsHandleCreated)
             {
                 object[] tmpArgs;
                 object[] args = { sender, e };

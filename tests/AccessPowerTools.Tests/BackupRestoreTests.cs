@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 
 using Access.PowerTools.AbstractionLayer;
@@ -21,8 +23,11 @@ namespace AccessPowerTools.Tests
             {
                 list.SetSelected(i, true);
             }
-            Host.Control<Button>(form, "cmdRun").PerformClick();
+            Button run = Host.Control<Button>(form, "cmdRun");
+            run.PerformClick();
+            Assert.False(run.Enabled);
             Host.PumpUntil(() => host.Messages.Count == 1);
+            Assert.True(run.Enabled);
         }
 
         [Fact]
@@ -72,6 +77,39 @@ namespace AccessPowerTools.Tests
                 host.Connect().CurrentDatabase.AllObjects.Select(o => o.ObjectTypeAndName));
             Assert.Equal(3, host.Rows("Customers"));
             Assert.Equal(source.ObjectText(AcObjectType.acModule, "Main"), host.ObjectText(AcObjectType.acModule, "Main"));
+        }
+
+        [Fact]
+        public void RestoreDialogReportsAFailureOfItsWorker()
+        {
+            Host host = new Host();
+            Directory.CreateDirectory(host.BackUpFolder);
+            File.WriteAllText(Path.Combine(host.BackUpFolder, "MODULE_Main.txt"), "");
+
+            host.Click("Restore", form =>
+            {
+                host.Access.CloseCurrentDatabase();
+                selectAllAndRun(form, host);
+            });
+
+            Assert.Equal(new[] { "'Restore' failed: There is no current database open." }, host.Messages);
+        }
+
+        [Fact]
+        public void CompactKeepsTheCallersCulture()
+        {
+            AccessApplication access = new Host().WithObjects().Connect();
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
+                Assert.True(access.CompactCurrentDatabase());
+                Assert.Equal("fr-FR", Thread.CurrentThread.CurrentCulture.Name);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = saved;
+            }
         }
 
         [Fact]
