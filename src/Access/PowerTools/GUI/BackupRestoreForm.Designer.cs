@@ -61,7 +61,7 @@ namespace Access.PowerTools.GUI
             this.cmdRun.TabIndex = 1;
             this.cmdRun.Text = "&Run BackUp";
             this.cmdRun.UseVisualStyleBackColor = true;
-            this.cmdRun.Click += new System.EventHandler(this.cmdBackUp_Click);
+            this.cmdRun.Click += new System.EventHandler(this.cmdRun_Click);
             // 
             // txtLog
             // 

@@ -191,10 +191,10 @@ namespace Access.PowerTools.GUI
         }
 
         /// <summary>
-        /// Click handler of cmdRun for both modes. The flags are reset first because the worker
+        /// Runs a backup or a restore, as the mode is. The flags are reset first because the worker
         /// only overwrites them when the agent call returns.
         /// </summary>
-        private void cmdBackUp_Click(object sender, EventArgs e)
+        private void cmdRun_Click(object sender, EventArgs e)
         {
             _operationCancelled = false;
             _operationFailed = false;
@@ -337,7 +337,7 @@ namespace Access.PowerTools.GUI
             worker.DoWork += new System.ComponentModel.DoWorkEventHandler(worker_DoWork);
             worker.RunWorkerCompleted +=
                 new System.ComponentModel.RunWorkerCompletedEventHandler(
-            AsyncWorkerFinishedExt);
+            worker_RunWorkerCompleted);
 
             worker.WorkerReportsProgress = true;
             worker.WorkerSupportsCancellation = true;
@@ -351,7 +351,7 @@ namespace Access.PowerTools.GUI
         }
 
         //This event handler deals with the results of the background operation.
-        private void AsyncWorkerFinishedExt(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
+        private void worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             // RunWorkerCompleted is raised on the UI thread that started the worker, so controls
             // can be touched directly here. An exception thrown by backupRestore fails the
@@ -459,18 +459,19 @@ namespace Access.PowerTools.GUI
 
 
         /// <summary>
-        /// c must lie in 0..m, because the value goes straight into the progress bar.
+        /// currentCountValue must lie in 0..maxCountValue, because the value goes straight into the
+        /// progress bar.
         /// </summary>
-        private void reportLocalProgress(string message, int c, int m)
+        private void reportLocalProgress(string message, int currentCountValue, int maxCountValue)
         {
             Utilities.RunProgressEventArgs eventArguments = new Utilities.RunProgressEventArgs();
             eventArguments.Message = message;
-            eventArguments.CurrentCountValue = c;
-            eventArguments.MaxCountValue = m;
+            eventArguments.CurrentCountValue = currentCountValue;
+            eventArguments.MaxCountValue = maxCountValue;
 
             ReportProgressStatus(this, eventArguments);
 
-            trace(string.Format("[{0}/{1}] - {2}", c, m, message));
+            trace(string.Format("[{0}/{1}] - {2}", currentCountValue, maxCountValue, message));
         }
 
         /// <summary>
@@ -482,11 +483,9 @@ namespace Access.PowerTools.GUI
         {
             if (txtLog.InvokeRequired && txtLog.IsHandleCreated)
             {
-                object[] tmpArgs;
                 object[] args = { sender, e };
-                tmpArgs = args;
 
-                txtLog.Invoke(new ReportProgressStatusDelegate(ReportProgressStatusInvoke), tmpArgs);
+                txtLog.Invoke(new ReportProgressStatusDelegate(ReportProgressStatusInvoke), args);
                 return;
             }
 
