@@ -7,8 +7,6 @@ using System.Threading;
 using System.Runtime.InteropServices;
 using System.Globalization;
 
-using SO = System.Object;
-
 using SelbeRia.ZALVOVAN.Utilities;
 
 using Access.PowerTools.AbstractionLayer;
@@ -119,7 +117,7 @@ namespace Access.PowerTools.Add_In.Engine
 
 				// start our application
                 _application = new Access.ApplicationClass();
-                (_application as Access._Application).Visible = true;
+                _application.Visible = true;
 
                 return true;
             }
@@ -140,7 +138,7 @@ namespace Access.PowerTools.Add_In.Engine
 			{
 				setThreadCultureInfo();
 
-                (_application as Access._Application).Quit(Access.AcQuitOption.acQuitSaveNone);
+                _application.Quit(Access.AcQuitOption.acQuitSaveNone);
 
 				return true;
             }
@@ -195,8 +193,7 @@ namespace Access.PowerTools.Add_In.Engine
         {
             if (string.IsNullOrEmpty(_currentDatabaseFullPath))
             {
-                IHostComunicationBridge iHost = this as IHostComunicationBridge;
-                _currentDatabaseFullPath = iHost.CurrentDatabaseFullPath;
+                _currentDatabaseFullPath = iHostBridge.CurrentDatabaseFullPath;
             }
         }
 
@@ -287,16 +284,16 @@ namespace Access.PowerTools.Add_In.Engine
 				trace("tempDbFullPath = " + tempDbFullPath);
 
 				trace("Compacting...");
-				object dst = ";LANGID=0x0409;CP=1252;COUNTRY=0";
-				object src = ";LANGID=0x0409;CP=1252;COUNTRY=0";
-				object fl = Type.Missing;
+				object srcLocale = ";LANGID=0x0409;CP=1252;COUNTRY=0";
+				object dstLocale = ";LANGID=0x0409;CP=1252;COUNTRY=0";
+				object options = Type.Missing;
 
 				// A temporary file left by an earlier compaction that failed is removed first.
 				File.Delete(tempDbFullPath);
 				// The compacted copy is written beside the original as ~tempDb.mdb. The engine is
 				// released right after compacting so that no DAO reference is left holding the
 				// files during the moves.
-				dbEngine.CompactDatabase(currentDbFullPath, tempDbFullPath, src, fl, dst);
+				dbEngine.CompactDatabase(currentDbFullPath, tempDbFullPath, dstLocale, options, srcLocale);
 				if (dbEngine != null)
 				{
 					Marshal.ReleaseComObject(dbEngine);
@@ -354,15 +351,15 @@ namespace Access.PowerTools.Add_In.Engine
         string IHostComunicationBridge.ApplicationVersion
         {
             get {
-                object Missing = Type.Missing;
-                return (string)this._application.SysCmd(AcSysCmdAction.acSysCmdAccessVer, Missing, Missing);
+                object missing = Type.Missing;
+                return (string)this._application.SysCmd(AcSysCmdAction.acSysCmdAccessVer, missing, missing);
             }
         }
 
 
         private IHostComunicationBridge iHostBridge
         {
-            get { return this as IHostComunicationBridge; }
+            get { return this; }
             
         }
 
@@ -408,7 +405,7 @@ namespace Access.PowerTools.Add_In.Engine
                 dbs = this._application.CurrentDb();
                 if (dbs == null)
                 {
-                    throw new ApplicationException(string.Format("AutomationCommunicationBridge.initDatabase: CurrentDatabase is not available, dbs = null"));
+                    throw new ApplicationException(string.Format("AddInCommunicationBridge.initDatabase: CurrentDatabase is not available, dbs = null"));
                 }
             }
             catch
@@ -422,7 +419,7 @@ namespace Access.PowerTools.Add_In.Engine
                 }
                 dbs = null;
 
-                _database = new AccessDatabase(this as IHostComunicationBridge);
+                _database = new AccessDatabase(this);
                 
             }
             
@@ -441,7 +438,7 @@ namespace Access.PowerTools.Add_In.Engine
                 dbs = this._application.CurrentDb();
                 if (dbs == null)
                 {
-                    throw new ApplicationException(string.Format("AutomationCommunicationBridge.refreshObjectsList: CurrentDatabase is not available, dbs = null"));
+                    throw new ApplicationException(string.Format("AddInCommunicationBridge.refreshObjectsList: CurrentDatabase is not available, dbs = null"));
                 }
 
                 _objects = getAllObjectsInfo(dbs);
@@ -458,7 +455,7 @@ namespace Access.PowerTools.Add_In.Engine
                 }
                 dbs = null;
 
-                _database = new AccessDatabase(this as IHostComunicationBridge);  
+                _database = new AccessDatabase(this);  
             }
         }
 
@@ -511,7 +508,6 @@ namespace Access.PowerTools.Add_In.Engine
             }
             else 
             {
-                string dirPath = Path.GetDirectoryName(objInfo.SimulationSeedObjectInfoFileFullPath) + Path.DirectorySeparatorChar;
                 string outputDirPath = Path.GetDirectoryName(backUpFileFullPath) + Path.DirectorySeparatorChar;
                 string fileName = AccessDatabaseObjectInfo.GetBackUpFileNameForObjectSchema(objectType, objectName);
 
@@ -630,7 +626,6 @@ namespace Access.PowerTools.Add_In.Engine
                             {
                                 exMsg = ex.Message;
                             }
-                            string msg = string.Format("acImportDelim - {0}: {1}", objectName, ex.Message);
                             SimpleLogWriter.WriteLogLine(exMsg);
                             Console.WriteLine(exMsg);
 
@@ -750,7 +745,7 @@ namespace Access.PowerTools.Add_In.Engine
                     
                     for(int n = 0; n < docs.Count; n ++)
                     {
-						doc = (DAO.Document) docs[n];
+						doc = docs[n];
                         AccessDatabaseObjectInfo info = new AccessDatabaseObjectInfo(objectType, doc.Name);
                         Marshal.ReleaseComObject(doc);
                         doc = null;
@@ -797,7 +792,7 @@ namespace Access.PowerTools.Add_In.Engine
 				
 				for(int n = 0 ; n < containers.Count; n ++)
 				{
-					container = (DAO.Container) containers[n];
+					container = containers[n];
 					
 					if (string.Compare(container.Name, "Forms", true) == 0)
 					{
@@ -884,7 +879,7 @@ namespace Access.PowerTools.Add_In.Engine
             try
             {
                 tableDefs = dbs.TableDefs;
-                tableDef = (DAO.TableDef)tableDefs[tableName];
+                tableDef = tableDefs[tableName];
                 result = (tableDef != null);
             }
             catch
@@ -921,7 +916,7 @@ namespace Access.PowerTools.Add_In.Engine
             try
             {
                 tableDefs = dbs.TableDefs;
-                tableDef = (DAO.TableDef)tableDefs[tableName];
+                tableDef = tableDefs[tableName];
                 if(tableDef == null) return false;
                 if (string.IsNullOrEmpty(tableDef.Connect))
                 {
