@@ -158,10 +158,9 @@ namespace Access.PowerTools.Add_In.Engine
                 // call goes through late binding so that the optional password can be passed as
                 // Missing.Value.
                 object[] args = new object[3] { databaseFullPath, false, Missing.Value };
-                Type tobject = _application.GetType();
                 // IgnoreReturn and IgnoreCase let the late-bound call match the COM method name
                 // whatever its case, and the return value is dropped.
-                tobject.InvokeMember(
+                _application.GetType().InvokeMember(
                     "OpenCurrentDatabase",
                     BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance,
                     null, _application, args);
@@ -218,7 +217,7 @@ namespace Access.PowerTools.Add_In.Engine
                 // the database open.
                 dbEngine = new DAO.DBEngine();
 
-                (this as IHostComunicationBridge).CloseCurrentDatabase();
+                CloseCurrentDatabase();
                 setThreadCultureInfo();
                 System.Threading.Thread.Sleep(100);
 
@@ -231,15 +230,15 @@ namespace Access.PowerTools.Add_In.Engine
                 File.Delete(compactedFileFullPath);
 
                 Console.WriteLine("Compacting...");
-                // The same connect string is passed as both the locale and the options, so the
-                // compacted file gets this locale whatever the source had.
-                object dbLocale = ";LANGID=0x0409;CP=1252;COUNTRY=0";
-                object options = ";LANGID=0x0409;CP=1252;COUNTRY=0";
-                object defaultPassword = Type.Missing;
+                // The same connect string is passed as the locale of the compacted copy and of the
+                // source, so the compacted file gets this locale.
+                object srcLocale = ";LANGID=0x0409;CP=1252;COUNTRY=0";
+                object dstLocale = ";LANGID=0x0409;CP=1252;COUNTRY=0";
+                object options = Type.Missing;
                 // _currentDatabaseFullPath must have been set by OpenCurrentDatabase or
                 // GetObjectsInfo. If it is null, Path calls and CompactDatabase throw, and the
                 // failure is logged.
-                dbEngine.CompactDatabase(_currentDatabaseFullPath, compactedFileFullPath, options, defaultPassword, dbLocale);
+                dbEngine.CompactDatabase(_currentDatabaseFullPath, compactedFileFullPath, dstLocale, options, srcLocale);
 
                 string fullPath = Path.Combine(folderPath, "~" + fileName);
                 Console.WriteLine("Moving...");
@@ -291,7 +290,7 @@ namespace Access.PowerTools.Add_In.Engine
 
         private IHostComunicationBridge iHostBridge
         {
-            get { return this as IHostComunicationBridge; }
+            get { return this; }
         }
 
         AccessDatabase IHostComunicationBridge.CurrentDatabase
@@ -330,7 +329,7 @@ namespace Access.PowerTools.Add_In.Engine
                 _objects = getAllObjectsInfo(dbs);
                 // The wrapper is created only when the listing succeeded, so CurrentDatabase is
                 // null while no database is available and the next access tries again.
-                _database = new AccessDatabase(this as IHostComunicationBridge);
+                _database = new AccessDatabase(this);
             }
             catch { }
             finally
@@ -382,7 +381,6 @@ namespace Access.PowerTools.Add_In.Engine
             }
             else
             {
-                string folderName = Path.GetDirectoryName(objectInfo.SimulationSeedObjectInfoFileFullPath) + Path.DirectorySeparatorChar;
                 string backUpFolderPath = Path.GetDirectoryName(backUpFileFullPath) + Path.DirectorySeparatorChar;
 
                 string schemaFileName = AccessDatabaseObjectInfo.GetBackUpFileNameForObjectSchema(objectType, objectName);
@@ -396,8 +394,7 @@ namespace Access.PowerTools.Add_In.Engine
                  AcExportXMLEncoding.acUTF8,  AcExportXMLOtherFlags.acEmbedSchema | AcExportXMLOtherFlags.acExportAllTableAndFieldProperties,
                  Missing.Value, Missing.Value};
 
-                Type tobject = _application.GetType();
-                tobject.InvokeMember(
+                _application.GetType().InvokeMember(
                     "ExportXML",
                     BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance,
                     null, _application, args);
@@ -433,8 +430,7 @@ namespace Access.PowerTools.Add_In.Engine
                         backUpFileFullPath, 
                         AcImportXMLOption.acStructureAndData};
 
-                    Type tobject = _application.GetType();
-                    tobject.InvokeMember(
+                    _application.GetType().InvokeMember(
                         "ImportXML",
                         BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance,
                         null, _application, args);
@@ -451,8 +447,7 @@ namespace Access.PowerTools.Add_In.Engine
                         backUpFileFullPath, 
                         AcImportXMLOption.acAppendData };
 
-                    Type tobject = _application.GetType();
-                    tobject.InvokeMember(
+                    _application.GetType().InvokeMember(
                         "ImportXML",
                         BindingFlags.InvokeMethod | BindingFlags.IgnoreReturn | BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance,
                         null, _application, args);
