@@ -45,9 +45,9 @@ namespace Access.PowerTools.Add_In.Engine
             get
             {
                 AddInCommunicationBridge bridge = Globals.HostApplication as AddInCommunicationBridge;
-                IHostComunicationBridge brigdeInterface = bridge as IHostComunicationBridge;
+                IHostComunicationBridge bridgeInterface = bridge;
 
-                return string.Format("{0} v.{1}", brigdeInterface.ApplicationName, brigdeInterface.ApplicationVersion);
+                return string.Format("{0} v.{1}", bridgeInterface.ApplicationName, bridgeInterface.ApplicationVersion);
             }
         }
 
@@ -83,7 +83,7 @@ namespace Access.PowerTools.Add_In.Engine
             try
             {
                 bridge = Globals.HostApplication as AddInCommunicationBridge;
-                iHost = bridge as IHostComunicationBridge;
+                iHost = bridge;
 
                 // Raising an ApplicationException routes this case to the warning dialog below
                 // instead of the error log.
@@ -92,14 +92,13 @@ namespace Access.PowerTools.Add_In.Engine
                     throw new ApplicationException("There is no current DB opened.");
                 }
 
-                List<AccessDatabaseObjectInfo> objs = iHost.GetObjectsList();
+                iHost.GetObjectsList();
                 accessApp = new AccessApplication();
                 backup = new BackUpAgent(accessApp);
 
-                // The value is the folder that holds the database, not the file path. For example,
-                // C:\Data\app.mdb gives C:\Data, and the backup folder becomes C:\Data\BackUp.
-                string currentDbFullPath = Path.GetDirectoryName(iHost.CurrentDatabaseFullPath);
-                string defaultBackUpFolderFullPath = Path.Combine(currentDbFullPath, "BackUp");
+                // For example, C:\Data\app.mdb gives the backup folder C:\Data\BackUp.
+                string currentDbFolder = Path.GetDirectoryName(iHost.CurrentDatabaseFullPath);
+                string defaultBackUpFolderFullPath = Path.Combine(currentDbFolder, "BackUp");
                 if (!Directory.Exists(defaultBackUpFolderFullPath))
                 {
                     Directory.CreateDirectory(defaultBackUpFolderFullPath);
@@ -147,18 +146,17 @@ namespace Access.PowerTools.Add_In.Engine
             try
             {
                 bridge = Globals.HostApplication as AddInCommunicationBridge;
-                iHost = bridge as IHostComunicationBridge;
+                iHost = bridge;
 
                 if (!hasCurrentDbOpened(iHost))
                 {
                     throw new ApplicationException("There is no current DB opened.");
                 }
 
-                List<AccessDatabaseObjectInfo> objs = iHost.GetObjectsList();
+                iHost.GetObjectsList();
                 accessApp = new AccessApplication();
                 restore = new RestoreAgent(accessApp);
 
-                string currentDbFullPath = iHost.CurrentDatabaseFullPath;
                 string currentDbFolder = Path.GetDirectoryName(iHost.CurrentDatabaseFullPath);
                 string defaultBackUpFolderFullPath = Path.Combine(currentDbFolder, "BackUp");
 
