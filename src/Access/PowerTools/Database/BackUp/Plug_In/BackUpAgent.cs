@@ -80,8 +80,6 @@ namespace Access.PowerTools.Database.BackUp.Plug_In
 
                     counter++;
 
-                    string exportFilePath = objectInfo.SimulationSeedObjectInfoFileFullPath;
-
                     string exportFileName = AccessDatabaseObjectInfo.GetBackUpFileName(objectInfo.Type, objectInfo.Name);
                     string backUpFileFullPath = Path.Combine(backUpFolderPath, exportFileName);
 
