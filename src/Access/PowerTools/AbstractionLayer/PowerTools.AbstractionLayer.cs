@@ -354,7 +354,7 @@ namespace Access.PowerTools.AbstractionLayer
             )
         {
             string fileExt = (objectType == AccessDataBaseObjectTypeEnumeration.Table) ? ".xml" : ".txt";
-            string encodedPart = getbackUpFileNameNoExt(objectType, objectName);
+            string encodedPart = getBackUpFileNameNoExt(objectType, objectName);
 
             return encodedPart + fileExt;
         }
@@ -365,7 +365,7 @@ namespace Access.PowerTools.AbstractionLayer
         {
             string fileExt = (objectType == AccessDataBaseObjectTypeEnumeration.Table) ? ".xml" : ".txt";
             // The suffix goes before the extension: "TABLE_<encoded name>Schema.xml".
-            string encodedPart = getbackUpFileNameNoExt(objectType, objectName) + "Schema";
+            string encodedPart = getBackUpFileNameNoExt(objectType, objectName) + "Schema";
 
             return encodedPart + fileExt;
         }
@@ -377,12 +377,12 @@ namespace Access.PowerTools.AbstractionLayer
             // Text data exports always use ".txt", whatever the type: "<prefix><encoded
             // name>_TextData.txt".
             string fileExt = ".txt";
-            string encodedPart = getbackUpFileNameNoExt(objectType, objectName);
+            string encodedPart = getBackUpFileNameNoExt(objectType, objectName);
 
             return encodedPart + "_TextData" + fileExt;
         }
 
-        private static string getbackUpFileNameNoExt(AccessDataBaseObjectTypeEnumeration objectType, string objectName)
+        private static string getBackUpFileNameNoExt(AccessDataBaseObjectTypeEnumeration objectType, string objectName)
         {
             string prefix = "";
             string encodedPart;

@@ -150,7 +150,7 @@ namespace Access.PowerTools.Add_In
     {
       // Release the bridge before the base class removes the controls, while the module is still
       // fully loaded.
-      myAddDestroy();
+      myAddInDestroy();
       base.UninstallControls();
     }
     #endregion
@@ -183,7 +183,7 @@ namespace Access.PowerTools.Add_In
     }
 
     private bool _destroyed = false;
-    private void myAddDestroy()
+    private void myAddInDestroy()
     {
       // UninstallControls may run more than once; the flag makes the release happen only once.
       if (_destroyed) return;

@@ -13,7 +13,7 @@ namespace Access.PowerTools.Database.Restore.Plug_In
 
         public EventHandler<RunProgressEventArgs> ReportProgressStatus;
 
-        List<AccessDatabaseObjectInfo> _objectsTorestore;
+        List<AccessDatabaseObjectInfo> _objectsToRestore;
         
         public RestoreAgent(AccessApplication application)
         {
@@ -58,16 +58,16 @@ namespace Access.PowerTools.Database.Restore.Plug_In
                 // With no explicit list, every object file found in the folder is restored.
                 if (objectsToRestore == null)
                 {
-                    _objectsTorestore = GetObjectsListFromArchiveFolder(backUpFolderPath);
+                    _objectsToRestore = GetObjectsListFromArchiveFolder(backUpFolderPath);
                 }
                 else
                 {
-                    _objectsTorestore = objectsToRestore;
+                    _objectsToRestore = objectsToRestore;
                 }
 
-                maxCount = _objectsTorestore.Count;
+                maxCount = _objectsToRestore.Count;
 
-                foreach (AccessDatabaseObjectInfo o in _objectsTorestore)
+                foreach (AccessDatabaseObjectInfo o in _objectsToRestore)
                 {
                     // A short pause per object leaves time for a Cancel call to be seen between
                     // loads.
