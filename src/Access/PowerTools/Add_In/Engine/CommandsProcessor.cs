@@ -92,7 +92,6 @@ namespace Access.PowerTools.Add_In.Engine
                     throw new ApplicationException("There is no current DB opened.");
                 }
 
-                iHost.GetObjectsList();
                 accessApp = new AccessApplication();
                 backup = new BackUpAgent(accessApp);
 
@@ -153,7 +152,6 @@ namespace Access.PowerTools.Add_In.Engine
                     throw new ApplicationException("There is no current DB opened.");
                 }
 
-                iHost.GetObjectsList();
                 accessApp = new AccessApplication();
                 restore = new RestoreAgent(accessApp);
 
